@@ -1,5 +1,6 @@
 using QuizMaker.AppStateMachine;
 using QuizMaker.Server;
+using game_manager;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

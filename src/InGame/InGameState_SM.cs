@@ -60,9 +60,7 @@ namespace QuizMaker.InGame
 						Texture2D tex = loader2.texture;
 						if (tex != null)
 						{
-							// The answer texture is assigned to the question's Sprite, not to the
-							// answer.
-							item.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+							item2.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 						}
 						yield return null;
 					}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using game_manager;
 
 
 namespace QuizMaker.InGame

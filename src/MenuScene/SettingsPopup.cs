@@ -2,6 +2,7 @@ using QuizMaker.Sound;
 using UnityEngine;
 using UnityEngine.UI;
 using QuizMaker.AppStateMachine;
+using game_manager;
 
 namespace QuizMaker.MenuScene
 {

@@ -1,0 +1,8 @@
+namespace QuizMaker
+{
+	public enum GameMode
+	{
+		Multiplayer,
+		Single
+	}
+}

@@ -1,0 +1,11 @@
+namespace QuizMaker.InGame
+{
+	public enum InGameUIState
+	{
+		Enter,
+		Intro,
+		GameProcess,
+		Result,
+		Exit
+	}
+}

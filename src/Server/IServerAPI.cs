@@ -1,0 +1,6 @@
+namespace QuizMaker.Server
+{
+	public interface IServerAPI
+	{
+	}
+}
