@@ -365,8 +365,19 @@ namespace UnityEngine.SceneManagement
 
 		internal static void raiseLoaded(string sceneName)
 		{
-			if (sceneLoaded != null)
-				sceneLoaded(new Scene { name = sceneName }, LoadSceneMode.Single);
+			if (sceneLoaded == null)
+				return;
+			foreach (Events.UnityAction<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+			{
+				try
+				{
+					handler(new Scene { name = sceneName }, LoadSceneMode.Single);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
 		}
 
 		internal static void clear()
