@@ -25,6 +25,7 @@ namespace QuizMaker
 		
 		private void createDefaultFolder()
 		{
+			Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "localData/images"));
 		}
 
 		
@@ -147,10 +148,12 @@ namespace QuizMaker
 		
 		public static void SaveGeneralData(GeneralData data)
 		{
+			File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "localData/generalData.json"), JsonUtility.ToJson(data, true));
 		}
 		
 		public static void SaveQuestion(QuestionsData data)
 		{
+			File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "localData/questionsData.json"), JsonUtility.ToJson(data, true));
 		}
 		
 		public static void AddQuestion(int topicId, string body, string imageUrl, string[] answersTexts, string[] answersImages, int correctAnswer)
