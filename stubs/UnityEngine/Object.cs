@@ -136,7 +136,7 @@ namespace UnityEngine
 
 		internal static bool isSerialized(FieldInfo f)
 		{
-			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.Attributes.HasFlag(FieldAttributes.NotSerialized)
 				&& !typeof(Delegate).IsAssignableFrom(f.FieldType);
 		}
 
