@@ -208,7 +208,8 @@ namespace QuizMaker
                         {
                             // Placing the overlay one index below the popup lets it dim everything
                             // behind the popup.
-                            overlay.SetSiblingIndex(popup.Value.transform.GetSiblingIndex() - 1);
+                            int index = popup.Value.transform.GetSiblingIndex();
+                            overlay.SetSiblingIndex(overlay.GetSiblingIndex() < index ? index - 1 : index);
                             break;
                         }
                         popup = popup.Previous;
