@@ -99,6 +99,11 @@ namespace QuizMaker.InGame
 
         private void onWaitForAnotherPlayer(bool ready)
         {
+            // The delayed polls outlive this state, so they end once it is destroyed.
+            if(this == null)
+            {
+                return;
+            }
             if(ready)
             {
                 initialize();
