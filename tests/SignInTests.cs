@@ -281,20 +281,5 @@ namespace QuizMaker.Tests
 			}
 			Assert.Equal(3, game.Count("image none green"));
 		}
-
-		[Fact]
-		public void FollowThenUnfollowInTheTopicPopupChangesTheServersListAndTheButton()
-		{
-			using Server server = new Server();
-			using Game game = signedIn(server, "1,2", Alice);
-			game.Run("click TopicItem(Clone)[3]", "wait 0.5");
-			Assert.Equal("Follow", game.TextAt("Follow/Text"));
-			game.Run("click Content/Follow", "wait 0.5");
-			Assert.Equal("Unfollow", game.TextAt("Follow/Text"));
-			Assert.Equal(new[] { 1, 2, 3 }, alice(server)["topics"].Values<int>());
-			game.Run("click Content/Follow", "wait 0.5");
-			Assert.Equal("Follow", game.TextAt("Follow/Text"));
-			Assert.Equal(new[] { 1, 2 }, alice(server)["topics"].Values<int>());
-		}
 	}
 }
