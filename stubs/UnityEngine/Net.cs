@@ -57,11 +57,6 @@ namespace UnityEngine
 			get { return task.IsCompleted; }
 		}
 
-		public byte[] bytes
-		{
-			get { return body; }
-		}
-
 		public string text
 		{
 			get { return Encoding.UTF8.GetString(body); }
