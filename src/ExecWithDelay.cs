@@ -5,8 +5,8 @@ using UnityEngine;
 namespace game_manager
 {
 	/// <summary>
-	/// Runs an action once after a delay in game time, on a runner kept across scene loads, so
-	/// the action runs whatever scene is loaded by then.
+	/// Runs an action once after a delay in game time, on a runner that lives in the current scene,
+	/// so loading another scene ends what the old one scheduled.
 	/// </summary>
 	public class ExecWithDelay : MonoBehaviour
 	{
@@ -17,7 +17,6 @@ namespace game_manager
 			if (runner == null)
 			{
 				GameObject go = new GameObject("ExecWithDelay");
-				DontDestroyOnLoad(go);
 				runner = go.AddComponent<ExecWithDelay>();
 			}
 			runner.StartCoroutine(execRoutine(seconds, action));

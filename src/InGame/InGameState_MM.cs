@@ -99,11 +99,6 @@ namespace QuizMaker.InGame
 
         private void onWaitForAnotherPlayer(bool ready)
         {
-            // The delayed polls outlive this state, so they end once it is destroyed.
-            if(this == null)
-            {
-                return;
-            }
             if(ready)
             {
                 initialize();
