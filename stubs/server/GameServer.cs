@@ -1,5 +1,8 @@
 // A stand-in of the quiz game's server, for local play and tests.
 // Plain and in memory: POST /<action> with a url-encoded form, JSON replies; GET /images/<file>.
+// A match made for a player who does not collect it within WaitingTimeoutMs is dropped, so that
+// player's next find-game searches anew. A question a player has not answered SkipAfterMs after the
+// opponent did counts as that player's skip, so a match whose opponent has left reaches its result.
 
 using System.Diagnostics;
 using System.Net;
@@ -37,9 +40,12 @@ namespace GameServerStandIn
 			public User[] Players;
 			public Dictionary<User, List<AnswerInfo>> Answers = new();
 			public HashSet<User> Asked = new();
+			public Dictionary<User, List<long>> AnsweredAt = new();
+			public long MadeMs;
 		}
 
 		const long WaitingTimeoutMs = 5000;
+		const long SkipAfterMs = 20000;
 
 		readonly object gate = new();
 		readonly string dataDir;
@@ -320,7 +326,7 @@ namespace GameServerStandIn
 			if (pending.TryGetValue(u, out Game ready))
 			{
 				pending.Remove(u);
-				if (ready.Topic.id == topic.id) return Ready(ready, u);
+				if (ready.Topic.id == topic.id && now - ready.MadeMs <= WaitingTimeoutMs) return Ready(ready, u);
 			}
 			foreach (int t in waiting.Where(w => w.Value.User == u && w.Key != topic.id).Select(w => w.Key).ToList())
 				waiting.Remove(t);
@@ -334,9 +340,12 @@ namespace GameServerStandIn
 					Topic = topic,
 					Questions = pool.Take(general.settings.numberOfQuestionsInGame).ToList(),
 					Players = new[] { w.User, u },
+					MadeMs = now,
 				};
 				game.Answers[w.User] = new List<AnswerInfo>();
 				game.Answers[u] = new List<AnswerInfo>();
+				game.AnsweredAt[w.User] = new List<long>();
+				game.AnsweredAt[u] = new List<long>();
 				games[game.Id] = game;
 				pending[w.User] = game;
 				return Ready(game, u);
@@ -363,6 +372,7 @@ namespace GameServerStandIn
 			var answers = g.Answers[u];
 			if (answers.Any(a => a.question_id == questionId)) return new { error = Ok, successString = "true" };
 			answers.Add(new AnswerInfo { question_id = questionId, answer_id = answerId });
+			g.AnsweredAt[u].Add(clock.ElapsedMilliseconds);
 			if (answerId == q.correctAnswer)
 			{
 				u.CorrectAnswers++;
@@ -381,6 +391,8 @@ namespace GameServerStandIn
 			User other = g.Players[0] == u ? g.Players[1] : g.Players[0];
 			var mine = g.Answers[u];
 			var theirs = g.Answers[other];
+			while (theirs.Count < mine.Count && clock.ElapsedMilliseconds - g.AnsweredAt[u][theirs.Count] >= SkipAfterMs)
+				Answer(other, g, mine[theirs.Count].question_id, -1);
 			bool ready = theirs.Count >= mine.Count;
 			if (ready) theirs = theirs.Take(mine.Count).ToList();
 			return new
