@@ -25,6 +25,9 @@ namespace game_manager
 		private static IEnumerator execRoutine(float seconds, Action action)
 		{
 			yield return new WaitForSeconds(seconds);
+			// An action of a script destroyed meanwhile is dropped, as that script's own coroutine would have ended with it.
+			if (action.Target is UnityEngine.Object target && target == null)
+				yield break;
 			action();
 		}
 	}
