@@ -268,7 +268,7 @@ namespace QuizMaker.Tests
 			Assert.Equal("bob", game.TextAt("Intro/Player2Name"));
 			// The scene is left in the frame that sends the next poll, so its reply comes in the menu.
 			for (int sent = count(game, "wait-for-another-player"); count(game, "wait-for-another-player") == sent; )
-				UnityEngine.Host.Frame(0.05f);
+				game.Wait(0.05f);
 			UnityEngine.Host.Frame(1f);
 			UnityEngine.Host.Frame(0.3f);
 			game.WaitFor("scene MenuMultiplayerMode", 1.5f);
