@@ -18,6 +18,7 @@ namespace QuizMaker
             if (instance != null)
             {
                 Destroy(gameObject);
+                return;
             }
             else
             {
@@ -25,8 +26,6 @@ namespace QuizMaker
                 DontDestroyOnLoad(gameObject);
             }
 
-            // Runs even on a duplicate that was just destroyed, so initialization is requested
-            // again on every scene that contains one.
             gameId = AppConfig.Instance.androidGameId;
             if (Advertisement.isSupported)
                 Advertisement.Initialize(gameId, false);

@@ -7,6 +7,7 @@ namespace QuizMaker
     public class Panel : MonoBehaviour
     {
         private CanvasGroup canvasGroup;
+        private Coroutine fade;
 
         /// <summary>
         /// Stretches the panel to fill its parent and makes sure a CanvasGroup exists for fading.
@@ -37,7 +38,9 @@ namespace QuizMaker
         {
             if(gameObject.activeInHierarchy)
             {
-                StartCoroutine(fadeCoroutine(0f));
+                if(fade != null)
+                    StopCoroutine(fade);
+                fade = StartCoroutine(fadeCoroutine(0f));
             }
         }
         
@@ -50,7 +53,9 @@ namespace QuizMaker
         public virtual void Show()
         {
             gameObject.SetActive(true);
-            StartCoroutine(fadeCoroutine(1f));
+            if(fade != null)
+                StopCoroutine(fade);
+            fade = StartCoroutine(fadeCoroutine(1f));
         }
 
         public virtual void InstaShow()

@@ -151,9 +151,9 @@ namespace QuizMaker
         /// </summary>
         static void onChangePopupQueue(Popup context)
         {
-            // A popup shows only if its level is strictly above every shown one, so a level-0
-            // popup never appears, and neither does one equal to a shown popup.
-            int popupLevel = 0;
+            // A popup shows only if its level is strictly above every shown one, so one equal to
+            // a shown popup waits.
+            int popupLevel = -1;
 
             foreach(Popup popup in popupsQueue)
             {

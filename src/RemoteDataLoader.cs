@@ -35,9 +35,10 @@ namespace QuizMaker
 				yield return w;
 				// A failed download is skipped and the topic keeps no sprite; loading still
 				// finishes.
-				if(string.IsNullOrEmpty(w.error) && w.texture != null)
+				Texture2D tex = string.IsNullOrEmpty(w.error) ? w.texture : null;
+				if(tex != null)
 				{
-					t.Sprite = Sprite.Create(w.texture, new Rect(0, 0, w.texture.width, w.texture.height), new Vector2(0.5f, 0.5f));
+					t.Sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 				}
 			}
 			

@@ -28,7 +28,7 @@ namespace QuizMaker
 		{
 			// A time of zero makes normalizedTime NaN; negative times end on the first frame.
 			totalTime = timeLeft = time;
-			// The previous coroutine is not stopped, so starting twice runs two countdowns.
+			stop();
 			routine = StartCoroutine(countdown());
 		}
 

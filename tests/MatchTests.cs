@@ -279,6 +279,30 @@ namespace QuizMaker.Tests
 		}
 
 		[Fact]
+		public void AnAnswerOrASkipTheServerRefusesIsSentAgainUntilItIsTaken()
+		{
+			using Server server = new Server();
+			using Game game = signIn(server, "alice", out _);
+			string bob = server.SignUp("bob");
+			JObject match = start(server, game, bob);
+			JToken q = current(game, match);
+			Action takeBack = server.Refuse(ProfileManager.authManager.Token);
+			pick(game, q, right(q), 0.5f);
+			takeBack();
+			answer(server, bob, match, q, wrong(q));
+			game.Wait(0.5f);
+			Assert.Equal("x 1 x 0", scores(game));
+			game.Wait(2f);
+			q = current(game, match);
+			takeBack = server.Refuse(ProfileManager.authManager.Token);
+			game.Wait(15.5f);
+			takeBack();
+			answer(server, bob, match, q, right(q));
+			game.Wait(0.5f);
+			Assert.Equal("x 1 x 1", scores(game));
+		}
+
+		[Fact]
 		public void PlayersArePairedOnlyOnTheSameTopic()
 		{
 			using Server server = new Server();
@@ -317,6 +341,11 @@ namespace QuizMaker.Tests
 			pick(game, q2, wrong(q2), 0.3f);
 			Assert.NotNull(game.LineAt(Answers + button(game, q2, right(q2)) + "/MarkerOpponent"));
 			Assert.Equal("x 1 x 1", scores(game));
+			// The player's own wrong answer stays marked; only answers nobody chose fade out.
+			string mine = Answers + button(game, q2, wrong(q2));
+			game.Wait(1.2f);
+			Assert.Contains(mine + ": alpha 1,", game.Show());
+			Assert.NotNull(game.LineAt(mine + "/MarkerMe"));
 			JToken info = post(server, bob, match, "wait-both-players")["info"];
 			Assert.Equal("true", (string)info["readyString"]);
 			Assert.Equal(new[] { -1, right(q2) }, info["me"]["gameInfo"]["answers"].Select(a => (int)a["answer_id"]));

@@ -1,4 +1,5 @@
 using System.Net.Http;
+using System.Reflection;
 using GameServerStandIn;
 using Newtonsoft.Json.Linq;
 
@@ -38,6 +39,20 @@ namespace QuizMaker.Tests
 		public string SignUp(string name, string password = "secret")
 		{
 			return (string)Post("signup", "username", name, "password_hash", QuizMaker.Server.Util.Sha256(password))["token"];
+		}
+
+		/// <summary>
+		/// Refuses the token's requests as a bad token until the returned action takes it back.
+		/// </summary>
+		public Action Refuse(string token)
+		{
+			BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+			object gate = typeof(GameServer).GetField("gate", flags).GetValue(server);
+			System.Collections.IDictionary tokens = (System.Collections.IDictionary)typeof(GameServer).GetField("tokens", flags).GetValue(server);
+			object user = tokens[token];
+			lock (gate)
+				tokens.Remove(token);
+			return () => { lock (gate) tokens[token] = user; };
 		}
 
 		public void Dispose()

@@ -85,8 +85,8 @@ namespace QuizMaker.InGame
         }
 
         /// <summary>
-        /// After a 0.2 second delay it shrinks and fades by fixed steps per frame. The scale goes
-        /// negative after about 14 frames, while alpha reaches zero in 14 steps.
+        /// After a 0.2 second delay it shrinks and fades by the same fixed step per frame, so both
+        /// reach zero together in 14 steps.
         /// </summary>
         private IEnumerator fadeOut()
         {
@@ -94,7 +94,7 @@ namespace QuizMaker.InGame
             while(cnvGroup.alpha > 0f)
             {
                 yield return null;
-                this.transform.localScale -= new Vector3(0.1f, 0.1f, 0.1f);
+                this.transform.localScale -= new Vector3(0.075f, 0.075f, 0.075f);
                 cnvGroup.alpha -= 0.075f;
             }
         }

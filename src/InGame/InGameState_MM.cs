@@ -65,9 +65,11 @@ namespace QuizMaker.InGame
                     WWW www = new WWW(question.imageUrl);
                     yield return www;
 
-                    if (string.IsNullOrEmpty(www.error) && www.texture != null)
+                    // Each read of www.texture makes a new texture, so it is read once.
+                    Texture2D tex = string.IsNullOrEmpty(www.error) ? www.texture : null;
+                    if (tex != null)
                     {
-                        question.Sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+                        question.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
                     }
                 }
 
@@ -79,9 +81,10 @@ namespace QuizMaker.InGame
 
                         yield return www;
 
-                        if (string.IsNullOrEmpty(www.error) && www.texture != null)
+                        Texture2D tex = string.IsNullOrEmpty(www.error) ? www.texture : null;
+                        if (tex != null)
                         {
-                            answer.Sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+                            answer.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
                         }
                     }
                 }

@@ -70,6 +70,10 @@ namespace QuizMaker.InGame
 
         public void OnClickContinue()
         {
+            if (adIsRequested)
+            {
+                return;
+            }
             // Counts every game first; an ad is due when the count is a multiple of the interval,
             // for example the 3rd, 6th and so on with the default of 3.
             AppConfig.Instance.gamesAfterLastAd++;

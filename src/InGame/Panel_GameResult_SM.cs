@@ -36,7 +36,11 @@ namespace QuizMaker.InGame
 
 		public void OnClickContinue()
 		{
-			// Counted on every press, even while an ad request is already pending.
+			// A press while the ad and its delay are pending does nothing.
+			if (adIsRequested)
+			{
+				return;
+			}
 			AppConfig.Instance.gamesAfterLastAd++;
 
 			if (AppConfig.Instance.showAdAfterGame &&

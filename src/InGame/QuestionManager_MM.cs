@@ -74,8 +74,8 @@ namespace QuizMaker.InGame
 			}
 			else
 			{
-				// On failure the same answer is sent again, with no retry limit. onAnswer would
-				// return early because isAnswered is already true.
+				// On failure the same answer is sent again, with no retry limit.
+				isAnswered = false;
 				onAnswer(lastAnswer);
 			}
 		}
@@ -107,7 +107,7 @@ namespace QuizMaker.InGame
 						current.StartCoroutine(current.throwStarTo(current.starObject2, answerObj.transform.position, current.starTarget2.transform.position));
 					}
 				}
-				else if (opponentAnswer.answer_id != answerObj.answer.id)
+				else if (opponentAnswer.answer_id != answerObj.answer.id && myAnswer.answer_id != answerObj.answer.id)
 				{
 					answerObj.FadeOut();
 				}
@@ -169,8 +169,8 @@ namespace QuizMaker.InGame
 			}
 			else
 			{
-				// Retries until the server accepts. isAnswered is already true here, so this call
-				// returns without sending again.
+				// Retries until the server accepts.
+				isAnswered = false;
 				skipQuestion();
 			}
 		}

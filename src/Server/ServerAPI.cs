@@ -86,7 +86,8 @@ namespace QuizMaker.Server
 				{
 					obj = JsonUtility.FromJson<T>(json);
 					// If the JSON has no error object, this dereference throws and ends up in the
-					// catch, so the caller gets (false, null).
+					// catch, so the caller gets (false, null). An exception of the callback itself
+					// is not caught here.
 					if (obj.error.id > 0)
 					{
 						callback(false, obj);
@@ -97,7 +98,7 @@ namespace QuizMaker.Server
 					}
 					return;
 				}
-				catch(Exception e)
+				catch(Exception e) when (obj == null || obj.error == null)
 				{
 					Debug.LogError(e.Message);
 				}
