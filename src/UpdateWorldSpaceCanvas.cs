@@ -29,9 +29,9 @@ namespace QuizMaker
         {
             if (cnv != null && cnv.renderMode == RenderMode.WorldSpace)
             {
-                float width = (float)Screen.height;
-                float height = (float)Screen.width;
-                float ratio = width / height;
+                float screenHeight = Screen.height;
+                float screenWidth = Screen.width;
+                float ratio = screenHeight / screenWidth;
 
                 // Resizes only when the ratio changed, so repeated calls leave the rect alone.
                 if (ratio != savedScreenRatio)

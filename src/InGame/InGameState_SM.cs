@@ -38,29 +38,29 @@ namespace QuizMaker.InGame
 		{
 			yield return new WaitForSeconds(0.1f);
 			// Images load one after another, so the total wait grows with the number of images.
-			foreach (Question item in game.questions)
+			foreach (Question question in game.questions)
 			{
-				if (!string.IsNullOrEmpty(item.imageUrl))
+				if (!string.IsNullOrEmpty(question.imageUrl))
 				{
-					LocalDataLoader.ImageLoader loader = new LocalDataLoader.ImageLoader(item.imageUrl);
+					LocalDataLoader.ImageLoader loader = new LocalDataLoader.ImageLoader(question.imageUrl);
 					yield return loader.load();
 					Texture2D tex = loader.texture;
 					if (tex != null)
 					{
-						item.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+						question.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 					}
 					yield return null;
 				}
-				foreach (Answer item2 in item.answers)
+				foreach (Answer answer in question.answers)
 				{
-					if (!string.IsNullOrEmpty(item2.imageUrl))
+					if (!string.IsNullOrEmpty(answer.imageUrl))
 					{
-						LocalDataLoader.ImageLoader loader2 = new LocalDataLoader.ImageLoader(item2.imageUrl);
-						yield return loader2.load();
-						Texture2D tex = loader2.texture;
+						LocalDataLoader.ImageLoader loader = new LocalDataLoader.ImageLoader(answer.imageUrl);
+						yield return loader.load();
+						Texture2D tex = loader.texture;
 						if (tex != null)
 						{
-							item2.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+							answer.Sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 						}
 						yield return null;
 					}
