@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using QuizMaker.AppStateMachine;
 
-public class FailedToConnectState : QuizMaker.AppStateMachine.StateManager
+public class FailedToConnectState : StateManager
 {
 	/// <summary>
 	/// Retrying restarts from the general-data loading state.

@@ -40,8 +40,7 @@ namespace QuizMaker
 			yield return generalDataLoader.load();
 			GeneralData generalData = JsonUtility.FromJson<GeneralData>(generalDataLoader.json);
 			
-			IEnumerator imageLoader = loadTopicsImages(generalData);
-			yield return imageLoader;
+			yield return loadTopicsImages(generalData);
 
 			FileLoader questionsLoader = new FileLoader("questionsData.json");
 			yield return questionsLoader.load();

@@ -58,7 +58,7 @@ namespace QuizMaker.InGame
             {
                 n -= 1;
                 // k lies in 0..n inclusive, which keeps the permutation uniform.
-                int k = rng.Next((n + 1));
+                int k = rng.Next(n + 1);
 
                 Answer value = arr[k];
                 arr[k] = arr[n];
@@ -76,8 +76,8 @@ namespace QuizMaker.InGame
             {
                 questionImageContainer.SetActive(false);
 
-                ((RectTransform)bigTitle.transform.parent).gameObject.SetActive(question.body.Length > 0);
-                ((RectTransform)smallTitle.transform.parent).gameObject.SetActive(false);
+                bigTitle.transform.parent.gameObject.SetActive(question.body.Length > 0);
+                smallTitle.transform.parent.gameObject.SetActive(false);
 
                 bigTitle.text = question.body;
             }
@@ -87,8 +87,8 @@ namespace QuizMaker.InGame
 
                 questionImage.sprite = question.Sprite;
                 
-                ((RectTransform)smallTitle.transform.parent).gameObject.SetActive(question.body.Length > 0);
-                ((RectTransform)bigTitle.transform.parent).gameObject.SetActive(false);
+                smallTitle.transform.parent.gameObject.SetActive(question.body.Length > 0);
+                bigTitle.transform.parent.gameObject.SetActive(false);
 
                 smallTitle.text = question.body;
             }

@@ -45,7 +45,7 @@ namespace QuizMaker.InGame
             yield return new WaitForSeconds(30f);
             if(!gameIsInitialized)
             {
-                QuizMaker.AppStateMachine.StateMachine.ChangeState(QuizMaker.AppStateMachine.State.MenuMultiplayerMode);
+                StateMachine.ChangeState(State.MenuMultiplayerMode);
                 StopAllCoroutines();
             }
         }

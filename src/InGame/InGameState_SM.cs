@@ -25,8 +25,7 @@ namespace QuizMaker.InGame
 			yield return new WaitForSeconds(0.25f);
 			game = LocalDataLoader.GenerateGameByTopic(topic);
 			//load resource packages
-			IEnumerator resourcesLoader = loadResources();
-			yield return resourcesLoader;
+			yield return loadResources();
 		}
 
 		public static void SetTopic(Topic t)

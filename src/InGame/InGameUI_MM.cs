@@ -41,8 +41,7 @@ namespace QuizMaker.InGame
             // Calls made before Awake, or after destruction, are dropped silently.
             if(singleton != null)
             {
-                IEnumerator coroutine = singleton.changeStateRoutine(state);
-                singleton.StartCoroutine(coroutine);
+                singleton.StartCoroutine(singleton.changeStateRoutine(state));
             }
         }
         

@@ -99,12 +99,12 @@ namespace QuizMaker.InGame
 					answerObj.SetAsCorrect();
 					if (myAnswer.answer_id == answerObj.answer.id)
 					{
-						current.StartCoroutine(current.throwStarTo(current.starObject1, answerObj.transform.position, current.starTarget1.transform.position));
+						current.StartCoroutine(current.throwStarTo(current.starObject1, answerObj.transform.position, current.starTarget1.position));
 						answerObj.SetAnsweredByMe();
 					}
 					if (opponentAnswer.answer_id == answerObj.answer.id)
 					{
-						current.StartCoroutine(current.throwStarTo(current.starObject2, answerObj.transform.position, current.starTarget2.transform.position));
+						current.StartCoroutine(current.throwStarTo(current.starObject2, answerObj.transform.position, current.starTarget2.position));
 					}
 				}
 				else if (opponentAnswer.answer_id != answerObj.answer.id && myAnswer.answer_id != answerObj.answer.id)
