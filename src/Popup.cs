@@ -92,8 +92,8 @@ namespace QuizMaker
             isEnabled = false;
             if (animator != null)
             {
-                // Fade type 0 is used for an immediate hide instead of the configured fade-out.
-                playAnimation(false, 0);
+                // An immediate hide instead of the configured fade-out.
+                playAnimation(false, (int)PopupAnimationType.Instant);
             }
             
             if(popupsQueue.Contains(this))
