@@ -70,6 +70,7 @@ namespace QuizMaker.InGame
 
         public void OnClickContinue()
         {
+            // Blocks repeat taps while the ad and the 2-second delay are pending.
             if (adIsRequested)
             {
                 return;
@@ -80,23 +81,19 @@ namespace QuizMaker.InGame
             if (AppConfig.Instance.showAdAfterGame &&
                 AppConfig.Instance.gamesAfterLastAd % AppConfig.Instance.showAdEachNGames == 0)
             {
-                // Blocks repeat taps while the ad and the 2-second delay are pending.
-                if (!adIsRequested)
+                adIsRequested = true;
+                // The counter resets only if an ad actually played; otherwise the next
+                // multiple triggers again.
+                if (AdManager.ShowAd())
                 {
-                    adIsRequested = true;
-                    // The counter resets only if an ad actually played; otherwise the next
-                    // multiple triggers again.
-                    if (AdManager.ShowAd())
-                    {
-                        AppConfig.Instance.gamesAfterLastAd = 0;
-                    }
-
-                    // Exit is delayed 2 seconds whether or not the ad showed.
-                    game_manager.ExecWithDelay.Exec(2f, () =>
-                    {
-                        InGameUI_MM.setState(InGameUIState.Exit);
-                    });
+                    AppConfig.Instance.gamesAfterLastAd = 0;
                 }
+
+                // Exit is delayed 2 seconds whether or not the ad showed.
+                game_manager.ExecWithDelay.Exec(2f, () =>
+                {
+                    InGameUI_MM.setState(InGameUIState.Exit);
+                });
             }
             else
             {

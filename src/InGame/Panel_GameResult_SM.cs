@@ -46,23 +46,18 @@ namespace QuizMaker.InGame
 			if (AppConfig.Instance.showAdAfterGame &&
 				AppConfig.Instance.gamesAfterLastAd % AppConfig.Instance.showAdEachNGames == 0) 
 			{
-				// Stops repeat presses from asking for a second ad; the flag is never reset on
-				// this instance.
-				if (adIsRequested == false)
+				adIsRequested = true;
+				if (AdManager.ShowAd())
 				{
-					adIsRequested = true;
-					if (AdManager.ShowAd())
-					{
-						// Counter resets only if an ad actually showed, so a failed ad is tried
-						// again next game.
-						AppConfig.Instance.gamesAfterLastAd = 0;
-					}
-
-					// Exit always follows after 2 s, whether the ad showed or not.
-					ExecWithDelay.Exec(2f, () => {
-						InGameUI_SM.setState(InGameUIState.Exit);
-					});
+					// Counter resets only if an ad actually showed, so a failed ad is tried
+					// again next game.
+					AppConfig.Instance.gamesAfterLastAd = 0;
 				}
+
+				// Exit always follows after 2 s, whether the ad showed or not.
+				ExecWithDelay.Exec(2f, () => {
+					InGameUI_SM.setState(InGameUIState.Exit);
+				});
 			}
 			else
 			{
